@@ -1,0 +1,67 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace GFramework.Environment
+{
+    /// <summary>
+    /// Draws the terrain scene; DrawOrder 1 places it after components with a lower order.
+    /// </summary>
+    public class Environment : DrawableGameComponent
+    {
+        private RenderTarget2D _environmentRenderT;
+        private Terrain _terrain;
+        private Texture2D _terrainTexture;
+
+        public Environment(Game game)
+            : base(game)
+        {
+            this.DrawOrder = 1;
+        }
+
+        protected override void LoadContent()
+        {
+            // The height map texture is the terrain's only input.
+            _terrainTexture = this.Game.Content.Load<Texture2D>("heightmap");
+
+            _terrain = new Terrain(_terrainTexture);
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            _terrain.Update(gameTime);
+        }
+
+        private void ResetRenderStates()
+        {
+            GraphicsDevice.RenderState.DepthBufferEnable = true;
+
+            GraphicsDevice.RenderState.AlphaBlendEnable = false;
+            GraphicsDevice.RenderState.AlphaTestEnable = false;
+
+            GraphicsDevice.RenderState.FillMode = FillMode.Solid;
+
+            GraphicsDevice.RenderState.AlphaSourceBlend = Blend.SourceAlpha;
+            GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            // Saved so other components drawing after this one see the fill mode they set, for
+            // example wireframe.
+            FillMode previousFillMode = GraphicsDevice.RenderState.FillMode;
+
+            ResetRenderStates();
+
+            GraphicsDevice.RenderState.FillMode = FillMode.Solid;
+
+            // Clears the whole target, so anything drawn earlier in the frame is lost.
+            GraphicsDevice.Clear(Color.CornflowerBlue);
+
+            // Draws with whichever camera the camera manager currently holds.
+            _terrain.Draw(gameTime, Base.GameManager.Instance.CameraManager.Current);
+
+            GraphicsDevice.RenderState.FillMode = previousFillMode;
+        }
+    }
+}
