@@ -25,7 +25,7 @@ namespace GFramework.Base
 
         public void Draw(GameTime time, SpriteBatch batch)
         {
-            _lastTime += time.ElapsedRealTime;
+            _lastTime += time.ElapsedGameTime;
             // Frames are counted over windows of at least one second of real time. _fps shows the
             // previous window's count, so 25 is shown until the first window closes.
             if (_lastTime.TotalSeconds >= 1)

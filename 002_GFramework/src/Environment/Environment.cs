@@ -34,26 +34,20 @@ namespace GFramework.Environment
 
         private void ResetRenderStates()
         {
-            GraphicsDevice.RenderState.DepthBufferEnable = true;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
-            GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            GraphicsDevice.RenderState.AlphaTestEnable = false;
+            GraphicsDevice.BlendState = BlendState.Opaque;
 
-            GraphicsDevice.RenderState.FillMode = FillMode.Solid;
-
-            GraphicsDevice.RenderState.AlphaSourceBlend = Blend.SourceAlpha;
-            GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+            GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
         }
 
         public override void Draw(GameTime gameTime)
         {
             // Saved so other components drawing after this one see the fill mode they set, for
             // example wireframe.
-            FillMode previousFillMode = GraphicsDevice.RenderState.FillMode;
+            RasterizerState previousRasterizerState = GraphicsDevice.RasterizerState;
 
             ResetRenderStates();
-
-            GraphicsDevice.RenderState.FillMode = FillMode.Solid;
 
             // Clears the whole target, so anything drawn earlier in the frame is lost.
             GraphicsDevice.Clear(Color.CornflowerBlue);
@@ -61,7 +55,7 @@ namespace GFramework.Environment
             // Draws with whichever camera the camera manager currently holds.
             _terrain.Draw(gameTime, Base.GameManager.Instance.CameraManager.Current);
 
-            GraphicsDevice.RenderState.FillMode = previousFillMode;
+            GraphicsDevice.RasterizerState = previousRasterizerState;
         }
     }
 }

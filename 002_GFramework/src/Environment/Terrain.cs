@@ -4,7 +4,8 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GFramework.Environment.LOD;
-using System.Threading.Collections;
+using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using GFramework.Vertices;
 using GFramework.Base;
 using GFramework.UI;
@@ -207,26 +208,21 @@ namespace GFramework.Environment
             if (_triangleList.Count > 0)
             {
                 GraphicsDevice device = GameManager.Instance.Game.GraphicsDevice;
-                BasicEffect effect = new BasicEffect(device, null);
+                BasicEffect effect = new BasicEffect(device);
                 effect.View = camera.View;
                 effect.World = MiddleTranslation;
                 effect.Projection = camera.Projection;
                 device.Indices = _cBuffer.Buffer;
-                device.VertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
-                device.Vertices[0].SetSource(_vertexBuffer, 0, VertexPositionColor.SizeInBytes);
+                device.SetVertexBuffer(_vertexBuffer);
 
 
-                effect.Begin();
                 foreach (EffectPass pass in effect.CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
                     // Vertex range covers the whole grid because indices may point to any grid
                     // vertex; the primitive count is one per triangle in the list.
                     device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, TerrainSize * TerrainSize, 0, _triangleList.Count);
-
-                    pass.End();
                 }
-                effect.End();
                 device.Indices = null;
             }
         }

@@ -69,7 +69,7 @@ namespace GFramework.Input
 
             // The timer keeps growing while nothing is held, so the first held key fires as soon
             // as it is seen on a second poll.
-            _holdTimer += time.ElapsedRealTime.Milliseconds;
+            _holdTimer += time.ElapsedGameTime.Milliseconds;
 
             // Only the last held key is converted, so with several keys held only one character
             // comes out, though the event still lists all of them.

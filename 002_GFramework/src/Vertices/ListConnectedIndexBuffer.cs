@@ -16,7 +16,6 @@ namespace GFramework.Vertices
         IList<T> _source;
         DynamicIndexBuffer _buffer;
         GraphicsDevice _device;
-        int _elementSize;
 
         public ListConnectedIndexBuffer(IList<T> indexList, GraphicsDevice device)
         {
@@ -27,9 +26,7 @@ namespace GFramework.Vertices
                 BufferUsage.WriteOnly);
             
             _buffer.SetData(_source.ToArray(), 0, _source.Count, SetDataOptions.Discard);
-            _buffer.ContentLost += new EventHandler(Buffer_ContentLost);
-            // Bytes per index for T, used to turn the buffer's byte size into an element count.
-            _elementSize = System.Runtime.InteropServices.Marshal.SizeOf(GetType().GetGenericArguments()[0]);
+            _device.DeviceReset += new EventHandler<EventArgs>(Buffer_ContentLost);
 
             
            
@@ -60,7 +57,7 @@ namespace GFramework.Vertices
         /// </summary>
         public void UpdateBuffer()
         {
-            if(_buffer.SizeInBytes/_elementSize < _source.Count)
+            if(_buffer.IndexCount < _source.Count)
                 ResetBuffer();
             
             _buffer.SetData(_source.ToArray(), 0, _source.Count, SetDataOptions.Discard);
