@@ -40,7 +40,7 @@ namespace GFramework.Camera
             // Same start as the other constructor, with distance limits passed through to the
             // inner camera.
             _camera = new Camera(source.Position, source.Position + source.Direction,
-                maxDistance, minDistance);
+                minDistance, maxDistance);
 
             SetupEvents();
         }
@@ -63,9 +63,11 @@ namespace GFramework.Camera
 
         void source_PositionChanged(object sender, PositionChangedEventArgs e)
         {
-            // Only the inner camera moves; the source is not written back, so no further change
-            // event is raised.
+            // Only the inner camera moves; the source is not written back. The change is passed
+            // on, since this camera's position is its source's.
             _camera.Position = e.NewValue;
+            if (PositionChanged != null)
+                PositionChanged(this, e);
         }
 
         #region Public Properties

@@ -32,6 +32,7 @@ namespace GFramework.Camera
             GameManager.Instance.MouseManager.MouseButtonsReleased += MouseManager_MouseButtonsReleased;
             GameManager.Instance.MouseManager.MouseWheelScrolled += MouseManager_MouseWheelScrolled;
             GameManager.Instance.Keyboard.KeyPressed += Keyboard_KeyPressed;
+            GameManager.Instance.Keyboard.KeysDown += Keyboard_KeysDown;
         }
 
         void Keyboard_KeyPressed(object sender, Input.KeyboardCharEventArgs e)
@@ -49,9 +50,6 @@ namespace GFramework.Camera
                 this.MoveBackward(MOVE_STEP);
         }
 
-        /// <summary>
-        /// Not subscribed in SetupEvents, so it never runs as shown.
-        /// </summary>
         void Keyboard_KeysDown(object sender, Input.KeyboarKeyEventArgs e)
         {
             if (e.Keys.Contains(Keys.Right))

@@ -66,6 +66,7 @@ namespace GFramework.Input
                     else if (state < forLoopMax && entry.Value[state + 1] == key)
                     {
                         _actionState[entry.Key]++;
+                        if (state + 1 == forLoopMax) FireAction(entry.Key);
                     }
                 }
                 else
@@ -73,7 +74,10 @@ namespace GFramework.Input
                     // Starts tracking a sequence when its first key is pressed. An empty key array
                     // throws here.
                     if(entry.Value[0]== key)
+                    {
                         _actionState[entry.Key]=0;
+                        if (entry.Value.Length == 1) FireAction(entry.Key);
+                    }
                 }
                 
             }
@@ -83,8 +87,8 @@ namespace GFramework.Input
         }
 
         /// <summary>
-        /// Releasing any key pressed earlier in a sequence drops its progress. Releasing the final
-        /// key does not, since the loop stops before that index.
+        /// Releasing any key of a sequence pressed so far drops its progress, except the final
+        /// key, so that pressing it again fires the action again.
         /// </summary>
         void InputEventSender_keyboardKeyReleased(object o, KeyboarKeyEventArgs e)
         {
@@ -95,7 +99,7 @@ namespace GFramework.Input
 
                 if (_actionState.ContainsKey(entry.Key))
                 {
-                    for (int i = 0; i < _actionState[entry.Key]; i++)
+                    for (int i = 0; i <= _actionState[entry.Key] && i < entry.Value.Length - 1; i++)
                     {
                         if (entry.Value[i] == key)
                         {
