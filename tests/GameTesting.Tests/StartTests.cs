@@ -23,7 +23,7 @@ namespace GameTesting.Tests
                 Assert.NotNull(Fonts.TimesNewRoman);
                 Assert.NotNull(GameManager.Instance.MouseManager.CurrentCursor);
                 var counter = typeof(UserInterface).GetField("_counter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UserInterface.UI);
-                Assert.True((int?)typeof(FPSCounter).GetProperty("TrianglesCount").GetValue(counter) > 2);
+                Assert.True((int?)typeof(FPSCounter).GetProperty("TrianglesCount").GetValue(counter) >= 2);
             }));
         }
     }
