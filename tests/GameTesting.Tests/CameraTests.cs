@@ -56,6 +56,8 @@ namespace GameTesting.Tests
                 float aspect = GameManager.Instance.Game.GraphicsDevice.Viewport.AspectRatio;
                 camera.Angle = MathHelper.PiOver2;
                 AssertNear(Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, aspect, 0.1f, 3000), camera.Projection);
+                camera.MinDistance = 1;
+                AssertNear(Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, aspect, 1, 3000), camera.Projection);
             }));
         }
 

@@ -194,8 +194,8 @@ namespace GFramework.Camera
             set
             {
                 _angle = value;
-                // Projection depends on the field of view, so it is rebuilt at once; changing
-                // MinDistance alone does not rebuild it.
+                // Projection depends on the field of view, so it is rebuilt at once, as it is
+                // when MinDistance changes.
                 RecalculateProjection();
             }
         }
@@ -234,6 +234,7 @@ namespace GFramework.Camera
             set
             {
                 _minDistance = value;
+                RecalculateProjection();
             }
         }
 
@@ -265,7 +266,7 @@ namespace GFramework.Camera
             this.Position = position;
             this.Direction = target - position;
 
-            this.MinDistance = minDistance;
+            _minDistance = minDistance;
             this.MaxDistance = maxDistance;
 
             // Handlers are attached after the initial assignments, so the constructor's own
