@@ -64,10 +64,12 @@ namespace GameTesting.Tests
                 // The final key again, with the first still held, fires again.
                 Do(() => Hold(Keys.LeftControl, Keys.B)),
                 Do(() => { Assert.Equal(2, fired); Hold(Keys.LeftControl); }),
-                // Releasing the first key drops the progress.
+                // Releasing the first key drops the progress, before the final key is pressed too.
+                Do(() => Hold()),
+                Do(() => Hold(Keys.LeftControl)),
                 Do(() => Hold()),
                 Do(() => Hold(Keys.B)),
-                Do(() => Hold()),
+                Do(() => { Assert.Equal(2, fired); Hold(); }),
                 Do(() => Hold(Keys.LeftControl)),
                 // Disabling drops the progress too.
                 Do(() => { mapper.Enabled = false; mapper.Enabled = true; }),

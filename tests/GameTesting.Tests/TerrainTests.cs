@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using GFramework.Base;
 using GFramework.Environment;
 using GFramework.Environment.LOD;
+using GFramework.Vertices;
 using Xunit;
 
 namespace GameTesting.Tests
@@ -78,6 +79,12 @@ namespace GameTesting.Tests
                 {
                     nearCount = checkedLeaves().Count;
                     Assert.True(nearCount > 2);
+                    // The buffer has outgrown its first size; a device reset still refills it.
+                    var indexBuffer = (ListConnectedIndexBuffer<int>)Field(terrain, "_cBuffer");
+                    var grown = indexBuffer.Buffer;
+                    GameManager.Instance.Game.GraphicsDevice.Reset();
+                    Assert.NotSame(grown, indexBuffer.Buffer);
+                    Assert.Equal(3 * nearCount, indexBuffer.Buffer.IndexCount);
                     camera.Position = new Vector3(0, 6000, 0.001f);
                 }),
                 GameRun.Wait(100),
