@@ -108,8 +108,7 @@ namespace GFramework.Environment
             for (int x = 0; x < TerrainSize; x++)
                 for (int y = 0; y < TerrainSize; y++)
                 {
-                    Color tempC = colors[x + y * _heightTexture.Width];
-                    height[x, y] = (float)tempC.R;
+                    height[x, y] = colors[x + y * _heightTexture.Width].R;
                    
 
                 }
@@ -127,7 +126,7 @@ namespace GFramework.Environment
             for (int x = 0; x < TerrainSize; x++)
                 for (int z = 0; z < TerrainSize; z++)
                 {
-                    Vector3 pos = new Vector3((float)x * 5f, height[x, z], (float)z * 5f);
+                    Vector3 pos = new Vector3(x * Units.HeightMapUnit, height[x, z], z * Units.HeightMapUnit);
                     vertArray[x + z * TerrainSize] = new VertexPositionColor(pos, Color.White);
                 }
 
@@ -144,7 +143,7 @@ namespace GFramework.Environment
         {
             get
             {
-                return Matrix.CreateTranslation(-TerrainSize * 5 / 2.0f, 0.0f, -TerrainSize * 5 / 2.0f);
+                return Matrix.CreateTranslation(-TerrainSize * Units.HeightMapUnit / 2.0f, 0.0f, -TerrainSize * Units.HeightMapUnit / 2.0f);
             }
         }
 
