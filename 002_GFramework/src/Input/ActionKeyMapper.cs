@@ -55,18 +55,18 @@ namespace GFramework.Input
                 if (_actionState.ContainsKey(entry.Key))
                 {
                     int state = _actionState[entry.Key];
-                    int forLoopMax = entry.Value.Length - 1;
+                    int lastIndex = entry.Value.Length - 1;
                     // Final key pressed with the rest held fires the action. Progress stays, so
                     // pressing the last key again fires it again while the earlier keys are still
                     // down.
-                    if (state == forLoopMax && entry.Value[forLoopMax] == key)
+                    if (state == lastIndex && entry.Value[lastIndex] == key)
                     {
                         FireAction(entry.Key);
                     }
-                    else if (state < forLoopMax && entry.Value[state + 1] == key)
+                    else if (state < lastIndex && entry.Value[state + 1] == key)
                     {
                         _actionState[entry.Key]++;
-                        if (state + 1 == forLoopMax) FireAction(entry.Key);
+                        if (state + 1 == lastIndex) FireAction(entry.Key);
                     }
                 }
                 else
