@@ -42,7 +42,7 @@ namespace GameTesting
         /// </summary>
         protected override void Initialize()
         {
-            UserInterface userInteface = new UserInterface(this);
+            UserInterface userInterface = new UserInterface(this);
             // The manager must be set up before Instance is read on the next line and by the
             // handlers hooked up below.
             GameManager.InitializeGamemanagement(this);
@@ -53,7 +53,7 @@ namespace GameTesting
 
             // The interface is added to Components after the manager and the environment, so
             // within the same update and draw order it comes last.
-            Components.Add(userInteface);
+            Components.Add(userInterface);
 
             base.Initialize();
             // Runs after base.Initialize() so the components added above have been initialized
