@@ -76,10 +76,10 @@ namespace GameTesting
         {
             switch (e.ActionName)
             {
-                case "EXIT1":
-                case "EXIT2":
+                case ActionNames.EXIT1:
+                case ActionNames.EXIT2:
                 // The three action names share one exit path; any other action name is ignored.
-                case "EXIT3": this.Exit(); break;
+                case ActionNames.EXIT3: this.Exit(); break;
             }
         }
 

@@ -135,13 +135,13 @@ namespace GFramework.Input
 
         public void AddDefaultActions()
         {
-            AddAction("FORWARD", Keys.W);
-            AddAction("BACKWARD", Keys.S);
-            AddAction("STRAFERIGHT", Keys.D);
-            AddAction("STRAFELEFT", Keys.A);
-            AddAction("EXIT1", Keys.LeftAlt, Keys.X);
-            AddAction("EXIT2", Keys.LeftAlt, Keys.Q);
-            AddAction("EXIT3", Keys.Escape);
+            AddAction(ActionNames.FORWARD, Keys.W);
+            AddAction(ActionNames.BACKWARD, Keys.S);
+            AddAction(ActionNames.STRAFERIGHT, Keys.D);
+            AddAction(ActionNames.STRAFELEFT, Keys.A);
+            AddAction(ActionNames.EXIT1, Keys.LeftAlt, Keys.X);
+            AddAction(ActionNames.EXIT2, Keys.LeftAlt, Keys.Q);
+            AddAction(ActionNames.EXIT3, Keys.Escape);
             
         }
 
