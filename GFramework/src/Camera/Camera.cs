@@ -70,10 +70,9 @@ namespace GFramework.Camera
                 // Captured before the change so DirectionChanged can report old and new direction.
                 Vector3 oldDir = Direction;
 
-                Vector3 t = Position + value;
                 // Builds the orientation from a look-at view; the inverse of a view matrix is the
                 // camera's world rotation. A value parallel to Up yields a degenerate matrix.
-                Matrix m = Matrix.CreateLookAt(Position, t, Vector3.Up);
+                Matrix m = Matrix.CreateLookAt(Position, Position + value, Vector3.Up);
 
                 m = Matrix.Invert(m);
 
